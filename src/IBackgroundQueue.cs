@@ -18,4 +18,12 @@ namespace Renlezo.Util
     {
         bool IsCancellationRequested { get; }
     }
+
+    /// <summary>
+    /// Handed to every job to report progress; each message reaches the UI as a ProgressUpdate event.
+    /// </summary>
+    public interface TextProgress
+    {
+        void Report(string message);
+    }
 }
