@@ -123,6 +123,8 @@ namespace Renlezo.Util
 
             this.backgroundThread = new Thread(() => this.QueueProcessingLoop());
             this.backgroundThread.Name = string.Format("Background Queue {0}", name);
+            // A background thread, so that an undisposed queue doesn't keep the process alive.
+            this.backgroundThread.IsBackground = true;
             // The thread starts at once and polls until disposed, whether or not work is ever
             // queued.
             this.backgroundThread.Start();

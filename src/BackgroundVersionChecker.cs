@@ -8,7 +8,7 @@ namespace Renlezo.Util
     public class BackgroundVersionChecker
     {
         /// <summary>
-        /// The dictionary values go into the query string, not HTTP headers, and are not
+        /// The dictionary's keys and values go into the query string, not HTTP headers, and are
         /// URL-encoded; a null dictionary throws inside the task.
         /// </summary>
         public static Task<VersionDescription> GetLatestVersionAsync(Dictionary<string, string> extraHeadesr)
@@ -22,7 +22,7 @@ namespace Renlezo.Util
                     {
                         // Example: { "a": "1", "b": "2" } gives the versions URL followed by
                         // ?a=1&b=2.
-                        versionUrl = versionUrl + "?" + string.Join("&", extraHeadesr.Select(pair => string.Format("{0}={1}", pair.Key, pair.Value)));
+                        versionUrl = versionUrl + "?" + string.Join("&", extraHeadesr.Select(pair => string.Format("{0}={1}", WebUtility.UrlEncode(pair.Key), WebUtility.UrlEncode(pair.Value))));
                     }
 
                     var versions = client.DownloadString(versionUrl);
