@@ -191,23 +191,23 @@ namespace Renlezo.Util
             // Takes items from the queue
             // and processes them
 
-            bool calledEmpty = false;
+            bool queueEmptyPending = false;
             while (!this.stopped)
             {
                 QueueItem item;
                 if (this.queue.TryDequeue(out item))
                 {
                     // Got some data
-                    calledEmpty = true;
+                    queueEmptyPending = true;
                     item.Process(this.progress, this, this.ui);
                 }
                 else
                 {
-                    if (calledEmpty)
+                    if (queueEmptyPending)
                     {
                         // We didn't get any data.
                         // Call the end of queue handler
-                        calledEmpty = false;
+                        queueEmptyPending = false;
                         // QueueEmpty is raised on the UI thread after the last job's own callbacks
                         // were posted, so it arrives after them.
                         this.ui.Post(_ =>
