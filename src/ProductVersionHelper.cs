@@ -82,13 +82,7 @@ namespace Renlezo.Util
         {
             get
             {
-
-
-
-                var name = PRODUCT_NAME;
-
-
-                return name;
+                return PRODUCT_NAME;
             }
         }
 
